@@ -22,7 +22,7 @@ namespace backup.client
     {
         private static Logger log = LogManager.GetCurrentClassLogger();
 
-        private static NamedPipeClientStream pipeClient = new NamedPipeClientStream("localhost", ConstConfig.ServerPipeName, PipeDirection.InOut, PipeOptions.Asynchronous, System.Security.Principal.TokenImpersonationLevel.None);
+        private static NamedPipeClientStream pipeClient = new NamedPipeClientStream(".", ConstConfig.ServerPipeName, PipeDirection.InOut, PipeOptions.Asynchronous, System.Security.Principal.TokenImpersonationLevel.None);
 
 
         /// <summary>
@@ -419,7 +419,7 @@ namespace backup.client
                     client.Close();
                 }
 
-            }, new NamedPipeClientStream("localhost", ConstConfig.ServerPipeName, PipeDirection.InOut, PipeOptions.Asynchronous, System.Security.Principal.TokenImpersonationLevel.None));
+            }, new NamedPipeClientStream(".", ConstConfig.ServerPipeName, PipeDirection.InOut, PipeOptions.Asynchronous, System.Security.Principal.TokenImpersonationLevel.None));
         }
 
         /// <summary>

@@ -80,6 +80,7 @@ namespace backup.client
             this.tbTargetPort.Size = new System.Drawing.Size(478, 21);
             this.tbTargetPort.TabIndex = 2;
             this.tbTargetPort.Text = "3021";
+            this.tbTargetPort.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.tbPort_KeyPress);
             // 
             // groupBox1
             // 
@@ -152,6 +153,7 @@ namespace backup.client
             this.tbTargetAddress.Name = "tbTargetAddress";
             this.tbTargetAddress.Size = new System.Drawing.Size(478, 21);
             this.tbTargetAddress.TabIndex = 1;
+            this.tbTargetAddress.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.tbAddress_KeyPress);
             // 
             // label3
             // 
@@ -346,6 +348,7 @@ namespace backup.client
             this.Name = "TransferConfigureForm";
             this.Resizable = false;
             this.ShowInTaskbar = false;
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.TransferConfigureForm_FormClosing);
             this.groupBox1.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.dgvShareFolders)).EndInit();
             this.groupBox2.ResumeLayout(false);

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using backup.util;
 using System.IO;
 using Newtonsoft.Json;
-using MetroFramework.Controls;
 using MetroFramework.Forms;
 using Microsoft.Win32;
 

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.ServiceProcess;
 using System.Timers;
-using Survey.util;
 using backup.util;
 using System.IO;
 using Newtonsoft.Json;
@@ -594,87 +593,7 @@ namespace backup.service
         /// </summary>
         public List<String> ReadChangedFiles(String sourceDir)
         {
-            List<String> changedFiles = new List<String>();
-            String srcName = getFileWithChangedFiles(sourceDir);
-            String targetName = srcName + ".go";
-            bool needRead = false;
-            //将变更记录文件重命名为待读取的文件
-            if (File.Exists(srcName) && !File.Exists(targetName))
-            {
-                try
-                {
-                    ConstConfig.ChangedFileLock.TryEnterWriteLock(new TimeSpan(0, 0, 5));
-                    File.Move(srcName, targetName);
-                    needRead = true;
-                }
-                catch (Exception ex)
-                {
-                    log.Error(ex, "重命名文件变更日志异常，" + ex.Message + Environment.NewLine + ex.StackTrace);
-                }
-                finally
-                {
-                    ConstConfig.ChangedFileLock.ExitWriteLock();
-                }
-            }
-            if (File.Exists(targetName) & needRead)
-            {
-                String[] logs = File.ReadAllLines(targetName);
-                log.Debug(String.Format("读取到的增量备份变更记录数：{0}", logs.Length));
-                foreach (String line in logs)
-                {
-                    if (line.StartsWith("["))
-                    {
-                        int index = line.IndexOf("]");
-                        String oprType = line.Substring(1, index - 1);
-                        String fileName = line.Substring(index + 2);
-                        if (oprType.Equals("创建文件"))
-                        {
-                            removeOldOpr(changedFiles, fileName);
-                            changedFiles.Add(string.Concat("U|", fileName));
-                        }
-                        else if (oprType.Equals("修改文件"))
-                        {
-                            if(BackupUtil.FileType(fileName) == FileType.FILE)
-                            {
-                                removeOldOpr(changedFiles, fileName);
-                                changedFiles.Add(string.Concat("U|", fileName));
-                            }
-                        }
-                        else if (oprType.Equals("删除文件"))
-                        {
-                            removeOldOpr(changedFiles, fileName);
-                            changedFiles.Add(string.Concat("D|", fileName));
-                        }
-                        else if (oprType.Equals("文件重命名"))
-                        {
-                            index =fileName.IndexOf(" --> ");
-                            if (index > 0)
-                            {
-                                String oldFileName = fileName.Substring(0, index);
-                                String currentFileName = fileName.Substring(index + 5);
-                                removeOldOpr(changedFiles, oldFileName);
-                                changedFiles.Add(string.Concat("D|", oldFileName));
-                                changedFiles.Add(string.Concat("U|", currentFileName));
-                            }
-                        }
-                    }
-                }
-            }
-            log.Debug("本次增量备份的变更内容为：" + JsonConvert.SerializeObject(changedFiles));
-            return changedFiles;
-        }
-
-        private void removeOldOpr(List<String> oprList, String fileName)
-        {
-            //删除之前的待执行此操作，因为文件已经被重建，重命名，或者删除，原先的操作失效
-            if (oprList.Contains(string.Concat("U|", fileName)))
-            {
-                oprList.Remove(string.Concat("U|", fileName));
-            }
-            if (oprList.Contains(string.Concat("D|", fileName)))
-            {
-                oprList.Remove(string.Concat("D|", fileName));
-            }
+            return BackupUtil.ReadChangedFiles(getFileWithChangedFiles(sourceDir));
         }
 
         /// <summary>

@@ -1,5 +1,3 @@
-using Survey.util;
-using Survey.exception;
 using backup.util;
 using NLog;
 using System;

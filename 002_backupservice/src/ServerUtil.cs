@@ -148,7 +148,7 @@ namespace backup.service
                     }
                 },
                 //推送介质 
-                new NamedPipeClientStream("localhost", ConstConfig.ClientPipeName, PipeDirection.InOut,
+                new NamedPipeClientStream(".", ConstConfig.ClientPipeName, PipeDirection.InOut,
                 PipeOptions.Asynchronous, TokenImpersonationLevel.None));
             }
         }
