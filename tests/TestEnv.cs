@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipes;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using backup.client;
 using backup.util;
+using Newtonsoft.Json;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,12 +16,11 @@ using Xunit;
 namespace tests
 {
     /// <summary>
-    /// A fresh install folder for each test, the Windows stand-ins first on PATH, and helpers that
+    /// A fresh install folder, registry and net database for each test, and helpers that
     /// drive the forms' own handlers and answer the dialogs they open.
     /// </summary>
     public class TestEnv : IDisposable
     {
-        public static readonly string Stubs = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(TestEnv).Assembly.Location), "../../../../stubs/bin"));
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "bt-" + Guid.NewGuid().ToString("N"));
         public readonly List<string> Logs = new List<string>();
         public readonly List<string> Messages = new List<string>();
@@ -29,10 +30,6 @@ namespace tests
             Directory.CreateDirectory(Dir);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Dir, "registry"));
             Environment.SetEnvironmentVariable("NET_STUB_DB", Path.Combine(Dir, "net.json"));
-            if (!Environment.GetEnvironmentVariable("PATH").StartsWith(Stubs))
-            {
-                Environment.SetEnvironmentVariable("PATH", Stubs + ":" + Environment.GetEnvironmentVariable("PATH"));
-            }
             ConstConfig.InitConfig(Dir);
             ConstConfig.appConfs[ConstConfig.CONST_USER + "admin"] = "1|" + CryptUtil.MD5Encrypt("admin");
             ConstConfig.appConfs[ConstConfig.CONST_KEEP_DAYS] = "30";
@@ -91,21 +88,28 @@ namespace tests
         public void WithDialogs(Action action, Action<Form> onForm = null)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() { Interval = 100 };
-            HashSet<Form> handled = new HashSet<Form>();
+            Dictionary<Form, DateTime> handled = new Dictionary<Form, DateTime>();
             timer.Tick += (s, e) =>
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && !handled.Contains(f)).ToList())
+                // A form left open after its turn would hold the test for ever: it is closed.
+                foreach (Form form in handled.Where(h => h.Value < DateTime.Now.AddSeconds(-10) && h.Key.Visible).Select(h => h.Key).ToList())
+                {
+                    form.Close();
+                }
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Modal && !handled.ContainsKey(f)).ToList())
                 {
                     if (form.GetType().Name.Contains("MessageBox"))
                     {
                         Messages.Add(form.Text + "|" + Field(form, "msgbox_text"));
                         form.DialogResult = Field(form, "msgbox_buttons").ToString().StartsWith("Yes") ? DialogResult.Yes : DialogResult.OK;
+                        form.Close();
                     }
                     else if (onForm != null)
                     {
-                        handled.Add(form);
-                        onForm(form);
-                        handled.Remove(form);
+                        // Not inside this tick: a busy timer does not tick, and the form may open
+                        // message boxes of its own.
+                        handled[form] = DateTime.Now;
+                        form.BeginInvoke(onForm, form);
                     }
                 }
             };
@@ -119,6 +123,34 @@ namespace tests
                 timer.Stop();
                 timer.Dispose();
             }
+        }
+
+        /// <summary>
+        /// Stands where the service's pipe server stands and collects the changes the client sends.
+        /// </summary>
+        public static List<ConfigChangeInfo> ListenServerPipe(int count)
+        {
+            List<ConfigChangeInfo> received = new List<ConfigChangeInfo>();
+            string name = ConstConfig.ServerPipeName;
+            new Thread(() =>
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    using (NamedPipeServerStream server = new NamedPipeServerStream(name, PipeDirection.InOut, 1))
+                    {
+                        server.WaitForConnection();
+                        string json = new StreamReader(server).ReadToEnd();
+                        lock (received) received.Add(JsonConvert.DeserializeObject<ConfigChangeInfo>(json));
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            Thread.Sleep(200);
+            return received;
+        }
+
+        public static object Static(Type type, string name)
+        {
+            return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
         public static void WaitFor(Func<bool> condition, int seconds = 10)

@@ -228,8 +228,15 @@ namespace backup.client
             }
             ConstConfig.InitConfig(ConstConfig.BasePath);
             ClientUtil.InitClientService();
-            ClientUtil.SendChangeInfoToServer(ClientUtil.PopChangeInfo(5, null, null));
-            ConstConfig.allConfs.ForEach(conf => ClientUtil.SendChangeInfoToServer(ClientUtil.PopChangeInfo(1, null, conf)));
+            List<ConfigChangeInfo> changes = new List<ConfigChangeInfo>() { ClientUtil.PopChangeInfo(5, null, null) };
+            changes.AddRange(ConstConfig.allConfs.Select(conf => ClientUtil.PopChangeInfo(1, null, conf)));
+            // The service takes one change at a time and in order: each is sent once the one
+            // before has had time to arrive.
+            ThreadPool.QueueUserWorkItem(obj => changes.ForEach(change =>
+            {
+                ClientUtil.SendChangeInfoToServer(change);
+                Thread.Sleep(1500);
+            }));
             RefreshPlans();
         }
 
