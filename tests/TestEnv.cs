@@ -25,10 +25,15 @@ namespace tests
         public readonly List<string> Logs = new List<string>();
         public readonly List<string> Messages = new List<string>();
 
+        static TestEnv()
+        {
+            // Mono opens its registry store once a process: one store for all tests.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "bt-registry-" + Guid.NewGuid().ToString("N")));
+        }
+
         public TestEnv()
         {
             Directory.CreateDirectory(Dir);
-            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Dir, "registry"));
             Environment.SetEnvironmentVariable("NET_STUB_DB", Path.Combine(Dir, "net.json"));
             ConstConfig.InitConfig(Dir);
             ConstConfig.appConfs[ConstConfig.CONST_USER + "admin"] = "1|" + CryptUtil.MD5Encrypt("admin");

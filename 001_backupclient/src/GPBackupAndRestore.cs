@@ -134,7 +134,7 @@ namespace backup.client
                             // Leading whitespace is trimmed before the check. Any bracketed line
                             // naming a key other than the group policy key shows the warning, and
                             // lines without a bracket are ignored.
-                            if (key.Trim().StartsWith("[") && !key.Trim().StartsWith(GPBackupAndRestore.GroupPolicyKey))
+                            if (key.Trim().StartsWith("[") && !key.Trim().StartsWith("[" + GPBackupAndRestore.GroupPolicyKey))
                             {
                                 MessageBox.Show("指定的组策略信息备份文件不是有效的组策略备份文件！", "还原组策略信息结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
                             }
