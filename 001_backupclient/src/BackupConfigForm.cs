@@ -171,7 +171,7 @@ namespace backup.client
             this.cbIncUnit = NewUnits(new string[] { "小时", "天", "月" }, 130, 18);
             this.lIncFrequency = NewLabel("每隔", 210, 18);
             this.nudIncFrequency = NewNumber(1000, 250, 18);
-            this.lStartTime = NewLabel("开始时间", 20, 400);
+            this.lStartTime = NewLabel("开始时间", 20, 370);
             this.dtpStartTime = new System.Windows.Forms.DateTimePicker();
             this.cbEnabled = new System.Windows.Forms.CheckBox();
             this.bOK = new System.Windows.Forms.Button();
@@ -227,19 +227,19 @@ namespace backup.client
             // 
             this.dtpStartTime.CustomFormat = "yyyy-MM-dd HH:mm";
             this.dtpStartTime.Format = System.Windows.Forms.DateTimePickerFormat.Custom;
-            this.dtpStartTime.Location = new System.Drawing.Point(90, 400);
+            this.dtpStartTime.Location = new System.Drawing.Point(90, 370);
             this.dtpStartTime.Size = new System.Drawing.Size(150, 21);
             // 
             // cbEnabled
             // 
             this.cbEnabled.AutoSize = true;
             this.cbEnabled.Checked = true;
-            this.cbEnabled.Location = new System.Drawing.Point(260, 402);
+            this.cbEnabled.Location = new System.Drawing.Point(260, 372);
             this.cbEnabled.Text = "启用";
             // 
             // bOK
             // 
-            this.bOK.Location = new System.Drawing.Point(344, 440);
+            this.bOK.Location = new System.Drawing.Point(344, 410);
             this.bOK.Size = new System.Drawing.Size(75, 23);
             this.bOK.Text = "确定";
             this.bOK.Click += new System.EventHandler(this.bOK_Click);
@@ -247,14 +247,14 @@ namespace backup.client
             // bCancel
             // 
             this.bCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.bCancel.Location = new System.Drawing.Point(425, 440);
+            this.bCancel.Location = new System.Drawing.Point(425, 410);
             this.bCancel.Size = new System.Drawing.Size(75, 23);
             this.bCancel.Text = "取消";
             // 
             // BackupConfigForm
             // 
             this.CancelButton = this.bCancel;
-            this.ClientSize = new System.Drawing.Size(520, 480);
+            this.ClientSize = new System.Drawing.Size(520, 450);
             this.Controls.AddRange(new Control[] { this.lName, this.tbName, this.dgvDirs, this.gbFull, this.gbInc,
                 this.lStartTime, this.dtpStartTime, this.cbEnabled, this.bOK, this.bCancel });
             this.MaximizeBox = false;
