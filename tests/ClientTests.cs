@@ -163,10 +163,8 @@ namespace tests
             string list = WatcherService.getFileWithChangedFiles(src);
             TestEnv.WaitFor(() => File.Exists(list) && File.ReadAllText(list).Contains("b.txt"));
 
-            conf.NextFullBackupTimeEnum = new List<DateTime>() { DateTime.Now.AddSeconds(-1), DateTime.MaxValue }.GetEnumerator();
-            conf.NextFullBackupTimeEnum.MoveNext();
-            conf.NextIncBackupTimeEnum = new List<DateTime>() { DateTime.Now.AddSeconds(-1), DateTime.MaxValue }.GetEnumerator();
-            conf.NextIncBackupTimeEnum.MoveNext();
+            conf.NextFullBackupTimeEnum = TestEnv.DueOnce();
+            conf.NextIncBackupTimeEnum = TestEnv.DueOnce();
             SchedulerMgr.RunDueJobs(null, null);
             TestEnv.WaitFor(() => Directory.Exists(env.Path2("bak", "add")) && Directory.Exists(env.Path2("bak", "full")) && !File.Exists(list + ".go"));
             Assert.True(File.Exists(Path.Combine(Directory.GetDirectories(env.Path2("bak", "add")).Single(), "b.txt")));

@@ -77,10 +77,8 @@ namespace tests
             string list = BackupService.getFileWithChangedFiles(src);
             TestEnv.WaitFor(() => File.Exists(list) && File.ReadAllText(list).Contains("b.txt"));
 
-            conf.NextFullBackupTimeEnum = new List<DateTime>() { DateTime.Now.AddSeconds(-1), DateTime.MaxValue }.GetEnumerator();
-            conf.NextFullBackupTimeEnum.MoveNext();
-            conf.NextIncBackupTimeEnum = new List<DateTime>() { DateTime.Now.AddSeconds(-1), DateTime.MaxValue }.GetEnumerator();
-            conf.NextIncBackupTimeEnum.MoveNext();
+            conf.NextFullBackupTimeEnum = TestEnv.DueOnce();
+            conf.NextIncBackupTimeEnum = TestEnv.DueOnce();
             TestEnv.Call(svc, "TimerTasks", null, null);
             TestEnv.WaitFor(() => Directory.Exists(env.Path2("bak", "full")) && Directory.Exists(env.Path2("bak", "add")) && !File.Exists(list + ".go"));
             Assert.Equal("b", File.ReadAllText(Path.Combine(Directory.GetDirectories(env.Path2("bak", "add")).Single(), "b.txt")));

@@ -69,6 +69,16 @@ namespace tests
             return conf;
         }
 
+        /// <summary>
+        /// Backup times as the scheduler holds them: one that fell due a second ago, then none.
+        /// </summary>
+        public static IEnumerator<DateTime> DueOnce()
+        {
+            IEnumerator<DateTime> times = new List<DateTime>() { DateTime.Now.AddSeconds(-1), DateTime.MaxValue }.GetEnumerator();
+            times.MoveNext();
+            return times;
+        }
+
         public static object Field(object target, string name)
         {
             return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(target);

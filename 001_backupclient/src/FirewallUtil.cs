@@ -55,13 +55,13 @@ namespace backup.client
                 }
                 String protocol = port.Protocol == NET_FW_IP_PROTOCOL_.NET_FW_IP_PROTOCOL_UDP ? "UDP" : "TCP";
                 FirewallPolicyInfo policy;
-                if (policies.TryGetValue(port.Port.ToString(), out policy) && !protocol.Equals(policy.Protocol))
-                {
-                    policy.Protocol = "所有";
-                }
-                else if (policy == null)
+                if (!policies.TryGetValue(port.Port.ToString(), out policy))
                 {
                     policies[port.Port.ToString()] = new FirewallPolicyInfo() { Protocol = protocol };
+                }
+                else if (!protocol.Equals(policy.Protocol))
+                {
+                    policy.Protocol = "所有";
                 }
             }
             return policies;
