@@ -119,7 +119,7 @@ namespace tests
             File.WriteAllText(env.Path2("sf", "users.dat"), "[\"Administrator\",\"alice\"]" + Environment.NewLine
                 + "{\"Administrators\":[\"Administrator\",\"alice\"],\"Staff\":[\"alice\"]}");
             TransferConfigureForm form = new TransferConfigureForm();
-            env.WithDialogs(() => TestEnv.Call(form, "bRestoreUsers_Click"), dialog =>
+            env.WithDialogs(() => TestEnv.Call(TestEnv.Field(form, "bRestoreUsers"), "OnClick", EventArgs.Empty), dialog =>
             {
                 TestEnv.SetText(dialog, "tbPassword", "pw1");
                 TestEnv.SetText(dialog, "tbConfirmPassword", "pw1");
@@ -162,7 +162,7 @@ namespace tests
 
             // On the target machine: its install folder holds the uploaded list.
             ConstConfig.InitConfig(env.Path2("target"));
-            env.WithDialogs(() => TestEnv.Call(new TransferConfigureForm(), "bRestoreShareFolders_Click"));
+            env.WithDialogs(() => TestEnv.Call(TestEnv.Field(new TransferConfigureForm(), "bRestoreShareFolders"), "OnClick", EventArgs.Empty));
             Assert.Contains("Path=" + info.SFTargetPath, (string[])Value(Shares, "docs"));
             Assert.True(Directory.Exists(info.SFTargetPath));
             Assert.True((bool)NetDb()["services"]["LanmanServer"]);

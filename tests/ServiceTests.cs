@@ -30,8 +30,11 @@ namespace tests
 
         private static void Send(int type, List<int> idxes, backup.util.Config conf, Func<bool> arrived)
         {
+            // The service has handled a change once it listens on a new pipe instance; a change
+            // sent before that would be lost.
+            object pipe = SConst.PipeServer;
             ClientUtil.SendChangeInfoToServer(ClientUtil.PopChangeInfo(type, idxes, conf));
-            TestEnv.WaitFor(arrived);
+            TestEnv.WaitFor(() => SConst.PipeServer != pipe && arrived());
         }
 
         [Fact]

@@ -147,19 +147,22 @@ namespace tests
         {
             List<ConfigChangeInfo> received = new List<ConfigChangeInfo>();
             string name = ConstConfig.ServerPipeName;
+            NamedPipeServerStream server = new NamedPipeServerStream(name, PipeDirection.InOut, 2);
             new Thread(() =>
             {
                 for (int i = 0; i < count; i++)
                 {
-                    using (NamedPipeServerStream server = new NamedPipeServerStream(name, PipeDirection.InOut, 1))
-                    {
-                        server.WaitForConnection();
-                        string json = new StreamReader(server).ReadToEnd();
-                        lock (received) received.Add(JsonConvert.DeserializeObject<ConfigChangeInfo>(json));
-                    }
+                    server.WaitForConnection();
+                    string json = new StreamReader(server).ReadToEnd();
+                    // Under Mono a client that connects before the next instance listens waits on
+                    // this one and is dropped with it: the next one listens first.
+                    NamedPipeServerStream done = server;
+                    server = new NamedPipeServerStream(name, PipeDirection.InOut, 2);
+                    done.Dispose();
+                    lock (received) received.Add(JsonConvert.DeserializeObject<ConfigChangeInfo>(json));
                 }
+                server.Dispose();
             }) { IsBackground = true }.Start();
-            Thread.Sleep(200);
             return received;
         }
 

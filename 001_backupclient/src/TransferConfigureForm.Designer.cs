@@ -34,7 +34,9 @@ namespace backup.client
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.dgvShareFolders = new System.Windows.Forms.DataGridView();
             this.bExportShareFolders = new System.Windows.Forms.Button();
+            this.bRestoreShareFolders = new System.Windows.Forms.Button();
             this.bExportUsersAndUpload = new System.Windows.Forms.Button();
+            this.bRestoreUsers = new System.Windows.Forms.Button();
             this.groupBox2 = new System.Windows.Forms.GroupBox();
             this.tbTargetAddress = new System.Windows.Forms.TextBox();
             this.label3 = new System.Windows.Forms.Label();
@@ -86,6 +88,7 @@ namespace backup.client
             // 
             this.groupBox1.Controls.Add(this.dgvShareFolders);
             this.groupBox1.Controls.Add(this.bExportShareFolders);
+            this.groupBox1.Controls.Add(this.bRestoreShareFolders);
             this.groupBox1.Location = new System.Drawing.Point(23, 282);
             this.groupBox1.Name = "groupBox1";
             this.groupBox1.Size = new System.Drawing.Size(612, 158);
@@ -124,6 +127,16 @@ namespace backup.client
             this.bExportShareFolders.UseVisualStyleBackColor = true;
             this.bExportShareFolders.Click += new System.EventHandler(this.bExportShareFolders_Click);
             // 
+            // bRestoreShareFolders
+            // 
+            this.bRestoreShareFolders.Location = new System.Drawing.Point(334, 123);
+            this.bRestoreShareFolders.Name = "bRestoreShareFolders";
+            this.bRestoreShareFolders.Size = new System.Drawing.Size(126, 23);
+            this.bRestoreShareFolders.TabIndex = 5;
+            this.bRestoreShareFolders.Text = "导入共享目录";
+            this.bRestoreShareFolders.UseVisualStyleBackColor = true;
+            this.bRestoreShareFolders.Click += new System.EventHandler(this.bRestoreShareFolders_Click);
+            // 
             // bExportUsersAndUpload
             // 
             this.bExportUsersAndUpload.Location = new System.Drawing.Point(421, 20);
@@ -133,6 +146,16 @@ namespace backup.client
             this.bExportUsersAndUpload.Text = "导出系统用户与组并上传";
             this.bExportUsersAndUpload.UseVisualStyleBackColor = true;
             this.bExportUsersAndUpload.Click += new System.EventHandler(this.bExportUsersAndUpload_Click);
+            // 
+            // bRestoreUsers
+            // 
+            this.bRestoreUsers.Location = new System.Drawing.Point(244, 20);
+            this.bRestoreUsers.Name = "bRestoreUsers";
+            this.bRestoreUsers.Size = new System.Drawing.Size(171, 23);
+            this.bRestoreUsers.TabIndex = 4;
+            this.bRestoreUsers.Text = "导入系统用户与组";
+            this.bRestoreUsers.UseVisualStyleBackColor = true;
+            this.bRestoreUsers.Click += new System.EventHandler(this.bRestoreUsers_Click);
             // 
             // groupBox2
             // 
@@ -168,6 +191,7 @@ namespace backup.client
             // 
             this.groupBox6.Controls.Add(this.richTextBox2);
             this.groupBox6.Controls.Add(this.bExportUsersAndUpload);
+            this.groupBox6.Controls.Add(this.bRestoreUsers);
             this.groupBox6.Location = new System.Drawing.Point(23, 174);
             this.groupBox6.Name = "groupBox6";
             this.groupBox6.Size = new System.Drawing.Size(612, 93);
@@ -371,6 +395,8 @@ namespace backup.client
         private System.Windows.Forms.Button bExportUsersAndUpload;
         private System.Windows.Forms.GroupBox groupBox5;
         private System.Windows.Forms.Button bExportShareFolders;
+        private System.Windows.Forms.Button bRestoreShareFolders;
+        private System.Windows.Forms.Button bRestoreUsers;
         private System.Windows.Forms.TextBox tbTargetAddress;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.DataGridView dgvShareFolders;
