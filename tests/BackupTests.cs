@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using backup.client;
 using backup.client.backupexec;
@@ -54,6 +55,27 @@ namespace tests
             Assert.StartsWith("src-20", Path.GetFileName(add));
             Assert.Equal(new[] { "new.txt" }, Directory.GetFiles(add, "*", SearchOption.AllDirectories).Select(Path.GetFileName));
             Assert.Contains(env.Logs, l => l.StartsWith("01") && l.Contains("增量备份"));
+
+            // A record waits for the change list's lock, however long a backup holds it.
+            Exception error = null;
+            ConstConfig.ChangedFileLock.EnterWriteLock();
+            Thread writer = new Thread(() =>
+            {
+                try
+                {
+                    WatcherService.writeChangeLogs(new FileSystemWatcher(src), "修改文件", "late.txt");
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+            });
+            writer.Start();
+            Assert.False(writer.Join(6000));
+            ConstConfig.ChangedFileLock.ExitWriteLock();
+            writer.Join();
+            Assert.Null(error);
+            Assert.Contains("late.txt", File.ReadAllText(list));
         }
 
         [Fact]

@@ -95,11 +95,13 @@ namespace tests
         public void DisableRunAndDeletePlansFromTheMainWindow()
         {
             string src = env.MakeDir("src", "a.txt");
-            BackupUtil.saveBackupConfig(new List<Config>() { TestEnv.Plan(env.MakeDir("other"), env.Path2("bak")), TestEnv.Plan(src, env.Path2("bak")) });
+            // The first plan's source does not exist: it is not watched, the later one is.
+            BackupUtil.saveBackupConfig(new List<Config>() { TestEnv.Plan(env.Path2("other"), env.Path2("bak")), TestEnv.Plan(src, env.Path2("bak")) });
             ConstConfig.InitConfig(env.Dir);
             ClientUtil.InitClientService();
+            Assert.True(ClientUtil.getWatchers().ContainsKey(src));
             MainForm main = new MainForm();
-            List<ConfigChangeInfo> sent = TestEnv.ListenServerPipe(2);
+            List<ConfigChangeInfo> sent = TestEnv.ListenServerPipe(3);
 
             Select(main, "dgvPlans", 1);
             TestEnv.Call(main, "bDisable_Click");
@@ -123,6 +125,11 @@ namespace tests
             Assert.False(ClientUtil.getWatchers().ContainsKey(src));
             TestEnv.WaitFor(() => sent.Count == 2);
             Assert.Equal(3, sent[1].Type);
+
+            Select(main, "dgvPlans", 0);
+            TestEnv.Call(main, "bDelete_Click");
+            Assert.Empty(ConstConfig.allConfs);
+            TestEnv.WaitFor(() => sent.Count == 3);
         }
 
         [Fact]
@@ -136,14 +143,20 @@ namespace tests
             MainForm main = new MainForm();
             List<ConfigChangeInfo> sent = TestEnv.ListenServerPipe(2);
             string exported = File.ReadAllText(ConstConfig.confFile);
+            string afterFailedImport = null;
 
             env.WithDialogs(() => TestEnv.Call(main, "bConfigInpAndExp_Click"), form =>
             {
+                TestEnv.SetText(form, "tbImportFile", env.Path2("missing.txt"));
+                TestEnv.Call(form, "bImport_Click");
+                afterFailedImport = File.ReadAllText(ConstConfig.confFile);
                 TestEnv.SetText(form, "tbExportFile", env.Path2("export.txt"));
                 TestEnv.Call(form, "bExport_Click");
                 TestEnv.SetText(form, "tbImportFile", import);
                 TestEnv.Call(form, "bImport_Click");
             });
+            Assert.Equal(exported, afterFailedImport);
+            Assert.Contains(env.Messages, m => m.Contains("导入备份配置信息失败"));
             Assert.Equal(exported, File.ReadAllText(env.Path2("export.txt")));
             Assert.Equal(env.Path2("new"), ConstConfig.allConfs.Single().backupDirs[0].SourceDirectory);
             Assert.True(ClientUtil.getWatchers().ContainsKey(env.Path2("new")));
@@ -246,7 +259,7 @@ namespace tests
             FirewallConfigureForm form = new FirewallConfigureForm();
             form.Show();
             ComboBox protocol = (ComboBox)TestEnv.Field(form, "cbPolicyProtocol");
-            TestEnv.SetText(form, "tbPolicyPort", "80,5001-5000");
+            TestEnv.SetText(form, "tbPolicyPort", "80,5001-5000,5010-");
             protocol.SelectedIndex = 0;
             TestEnv.Call(form, "bAdd_Click");
             TestEnv.SetText(form, "tbPolicyPort", "80");

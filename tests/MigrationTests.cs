@@ -95,15 +95,25 @@ namespace tests
             Assert.Equal("before", Value(GroupPolicy, "Policy"));
             Assert.Equal(new[] { "备份组策略信息结果提示|备份组策略信息成功", "还原组策略信息结果提示|还原组策略信息成功" }, env.Messages);
 
+            // A file of another key is refused, and so is one that cannot be read.
             File.WriteAllText(file, "[HKEY_LOCAL_MACHINE\\SOFTWARE\\Other]\n");
             env.WithDialogs(() => TestEnv.Call(form, "bGroupPolicyRestore_Click"));
-            Assert.Contains(env.Messages, m => m.Contains("不是有效的组策略备份文件"));
+            Assert.Contains("不是有效的组策略备份文件", env.Messages.Last());
+            Assert.Equal("before", Value(GroupPolicy, "Policy"));
+            TestEnv.SetText(form, "tbGroupPolicyRestore", env.Path2("missing.dat"));
+            env.WithDialogs(() => TestEnv.Call(form, "bGroupPolicyRestore_Click"));
+            Assert.Equal("还原组策略信息结果提示|还原组策略信息失败", env.Messages.Last());
         }
 
         [Fact]
         public void UsersAndGroupsAreExportedToTheReceiver()
         {
             TransferConfigureForm form = new TransferConfigureForm();
+            TestEnv.SetText(form, "tbTargetAddress", "127.0.0.1");
+            TestEnv.SetText(form, "tbTargetPort", "1");
+            env.WithDialogs(() => TestEnv.Call(form, "bExportUsersAndUpload_Click"));
+            Assert.Equal("导出结果提示|导出用户与组信息失败！", env.Messages.Last());
+
             string sf = StartReceiver(form);
             env.WithDialogs(() => TestEnv.Call(form, "bExportUsersAndUpload_Click"));
             string[] lines = File.ReadAllLines(Path.Combine(sf, "users.dat"));
@@ -143,6 +153,13 @@ namespace tests
             BindingSource shares = (BindingSource)TestEnv.Field(form, "shareFolderInfoBindingSource");
             ShareFolderInfo info = (ShareFolderInfo)shares[0];
             info.SFTargetPath = env.Path2("target", "docs");
+
+            // The export file cannot be written: the live share keeps its path.
+            Directory.CreateDirectory(env.Path2("sf", "exported.reg"));
+            env.WithDialogs(() => TestEnv.Call(form, "bExportShareFolders_Click"));
+            Assert.Equal(share, Value(Shares, "docs"));
+            Assert.Equal("导出结果提示|导出共享目录信息失败！", env.Messages.Last());
+            Directory.Delete(env.Path2("sf", "exported.reg"));
 
             env.WithDialogs(() => TestEnv.Call(form, "bExportShareFolders_Click"));
             Assert.Contains("Path=" + info.SFTargetPath, File.ReadAllText(Path.Combine(sf, "exported.reg")));

@@ -475,7 +475,7 @@ namespace backup.client
             {
                 if ((process.Id != current.Id) &&
                   (Assembly.GetExecutingAssembly().Location.
-                   Replace("/", "\\") == current.MainModule.FileName))
+                   Replace("/", "\\") == process.MainModule.FileName))
                 {
                     return process;
                 }

@@ -105,11 +105,21 @@ namespace backup.client
                 DirectoriesPair dirPair = new DirectoriesPair(importFile, null);
                 if (ClientUtil.remoteFolderConfirm(dirPair, 1, this))
                 {
-                    // Every loaded plan is removed, by indexes 0 to Count-1, before the file is
-                    // replaced. The old plans are cleared first so the imported file is the only
-                    // one left.
+                    // The import file is read first: one that cannot be read leaves the plans as
+                    // they are. Then every loaded plan is removed, by indexes 0 to Count-1, before
+                    // the file is replaced, so the imported plans are the only ones left.
+                    byte[] imported;
+                    try
+                    {
+                        imported = File.ReadAllBytes(importFile);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show("导入备份配置信息失败，" + ex.Message, "导入配置信息结果提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return;
+                    }
                     ClientUtil.removeBackupConfig(Enumerable.Range(0, ConstConfig.allConfs.Count).ToList());
-                    File.Copy(importFile, ConstConfig.confFile, true);
+                    File.WriteAllBytes(ConstConfig.confFile, imported);
                     // DialogResult OK closes the modal dialog and tells the caller that the
                     // configuration changed.
                     DialogResult = DialogResult.OK;

@@ -162,15 +162,18 @@ namespace backup.client {
                 return;
             }
             List<String> lbData = (List<String>)lbPolicies.DataSource;
-            // Accepts input like "80,443,5000-5010". A part that is not numeric makes
-            // Convert.ToInt32 throw, and that exception is not caught here.
+            // Accepts input like "80,443,5000-5010". A range with a bound that is not numeric
+            // is skipped, and the port field gets the focus.
             foreach (String split in port.Split(',')) {
                 String[] ports = split.Split('-');
                 if (ports.Length == 1) {
                     addToListBox(lbData, ports[0], protocol, openPort);
                 } else {
-                    int start = Convert.ToInt32(ports[0]);
-                    int end = Convert.ToInt32(ports[1]);
+                    int start, end;
+                    if (!int.TryParse(ports[0], out start) || !int.TryParse(ports[1], out end)) {
+                        tbPolicyPort.Focus();
+                        continue;
+                    }
                     // Reversed ranges are accepted: "5010-5000" adds the same ports as
                     // "5000-5010".
                     if(start > end) {

@@ -164,7 +164,7 @@ namespace backup.client {
         public static void EnableButton(Control ctl) {
             foreach (Control c in ctl.Controls) {
                 if (c.Controls.Count > 0)
-                    DisableControl(c);
+                    EnableButton(c);
                 if (c is Button) {
                     c.Enabled = true;
                 }

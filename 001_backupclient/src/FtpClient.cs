@@ -85,12 +85,13 @@ namespace backup.client
         {
             try
             {
-                // Any exception, such as a rejected login or an unreachable server, is returned as
-                // null.
+                // Any exception, such as a rejected login or an unreachable server, is logged and
+                // returned as null.
                 return (FtpWebResponse)request.GetResponse();
             }
-            catch
+            catch (Exception e)
             {
+                log.Error(e, "获取FTP服务器响应失败，" + e.Message);
                 return null;
             }
         }
@@ -114,17 +115,19 @@ namespace backup.client
 
                 int buffLength = 8196;
                 byte[] buff = new byte[buffLength];
-                FileStream fs = fi.OpenRead();
-                Stream ss = request.GetRequestStream();
-                // Copies until Read returns 0, which marks the end of the file.
-                int contentLen = fs.Read(buff, 0, buffLength);
-                while (contentLen != 0)
+                using (FileStream fs = fi.OpenRead())
+                using (Stream ss = request.GetRequestStream())
                 {
-                    ss.Write(buff, 0, contentLen);
-                    contentLen = fs.Read(buff, 0, buffLength);
+                    // Copies until Read returns 0, which marks the end of the file.
+                    int contentLen = fs.Read(buff, 0, buffLength);
+                    while (contentLen != 0)
+                    {
+                        ss.Write(buff, 0, contentLen);
+                        contentLen = fs.Read(buff, 0, buffLength);
+                    }
+                    ss.Close();
+                    fs.Close();
                 }
-                ss.Close();
-                fs.Close();
 
                 // The response is requested only after the request stream is closed, so the upload
                 // has been fully written.
@@ -136,6 +139,7 @@ namespace backup.client
                 }
 
                 log.Info("上传完毕，服务器返回：" + response.StatusCode.ToString() + " " + response.StatusDescription);
+                response.Close();
                 return true;
             }
             catch (WebException e)

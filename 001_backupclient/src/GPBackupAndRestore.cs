@@ -123,22 +123,32 @@ namespace backup.client
                     // 第一行 [HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Group Policy]
                     string key = null;
 
-                    // The whole file is read here before reg runs, so a missing or unreadable file
-                    // throws at this point and reg restore is never started.
-                    using (StreamReader sr = new StreamReader(gpPath))
+                    // The whole file is read here before reg runs, so for a missing or unreadable
+                    // file reg restore is never started.
+                    try
                     {
-                        while (!sr.EndOfStream)
+                        using (StreamReader sr = new StreamReader(gpPath))
                         {
-                            key = sr.ReadLine();
-
-                            // Leading whitespace is trimmed before the check. Any bracketed line
-                            // naming a key other than the group policy key shows the warning, and
-                            // lines without a bracket are ignored.
-                            if (key.Trim().StartsWith("[") && !key.Trim().StartsWith("[" + GPBackupAndRestore.GroupPolicyKey))
+                            while (!sr.EndOfStream)
                             {
-                                MessageBox.Show("指定的组策略信息备份文件不是有效的组策略备份文件！", "还原组策略信息结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                                key = sr.ReadLine();
+
+                                // Leading whitespace is trimmed before the check. Any bracketed line
+                                // naming a key other than the group policy key shows the warning and
+                                // stops the restore, and lines without a bracket are ignored.
+                                if (key.Trim().StartsWith("[") && !key.Trim().StartsWith("[" + GPBackupAndRestore.GroupPolicyKey))
+                                {
+                                    MessageBox.Show("指定的组策略信息备份文件不是有效的组策略备份文件！", "还原组策略信息结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                                    return;
+                                }
                             }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show("还原组策略信息失败", "还原组策略信息结果提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        ClientUtil.writeOprLogs(ClientConfig.currentUser, "还原组策略", "还原组策略信息失败，" + ex.Message);
+                        return;
                     }
 
                     string ret;

@@ -80,6 +80,8 @@ namespace backup.client
                 return;
 
             List<string> ulist = ReadUsers();
+            if (ulist == null)
+                return;
             Dictionary<string, List<string>> gulist = ReadUsersGroup(ulist);
 
             List<string> rsList = new List<string>();
@@ -111,9 +113,18 @@ namespace backup.client
                 MessageBox.Show("请指定目标服务器端口信息！", "上传结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
-            // The port text is converted with Convert.ToInt32, so a value outside the int range
-            // throws here.
-            TransferUtil.StartTransfer(tAddress, Convert.ToInt32(tPort), tmpPath);
+            // A port outside the port range is refused like a missing one.
+            int port;
+            if (!int.TryParse(tPort, out port) || port > System.Net.IPEndPoint.MaxPort)
+            {
+                MessageBox.Show("请指定目标服务器端口信息！", "上传结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            if (!TransferUtil.StartTransfer(tAddress, port, tmpPath))
+            {
+                MessageBox.Show("导出用户与组信息失败！", "导出结果提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
             MessageBox.Show("导出共享目录信息成功！", "导出结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
         }
 
@@ -309,6 +320,7 @@ namespace backup.client
                                 if (isChanged)
                                 {
                                     shareFolderList.SetValue(name, info1, RegistryValueKind.MultiString);
+                                    isChanged = false;
                                 }
                             }
                         }
@@ -320,6 +332,8 @@ namespace backup.client
                 //实现共享目录信息导出
                 if (!BackupUtil.execCmdCommand("reg", "save HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\LanmanServer\\Shares \"" + epath + "\" /y", out info))
                 {
+                    // The live share paths were rewritten above: the saved originals go back.
+                    BackupUtil.execCmdCommand("reg", "restore HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Services\\LanmanServer\\Shares \"" + tmpPath + "\"", out info);
                     MessageBox.Show("导出共享目录信息失败！", "导出结果提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
@@ -344,7 +358,11 @@ namespace backup.client
                     MessageBox.Show("请指定目标服务器端口信息！", "上传结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
                 }
-                TransferUtil.StartTransfer(tAddress, Convert.ToInt32(tPort), epath);
+                if (!TransferUtil.StartTransfer(tAddress, Convert.ToInt32(tPort), epath))
+                {
+                    MessageBox.Show("导出共享目录信息失败！", "导出结果提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
+                }
                 MessageBox.Show("导出共享目录信息成功！", "导出结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             catch (Exception ex)
@@ -488,6 +506,8 @@ namespace backup.client
 
                         List<string> ulist = JsonConvert.DeserializeObject<List<string>>(dataArrary[0]);
                         List<string> systemUsers = ReadUsers();
+                        if (systemUsers == null)
+                            return;
 
                         //将新的用户与系统中的用户作对比，找到系统中不存在的用户
                         HashSet<string> newUsers = new HashSet<string>(ulist);
@@ -511,6 +531,7 @@ namespace backup.client
                             else
                             {
                                 MessageBox.Show("用户数据导入终止", "导入结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                                npf.Dispose();
                                 return;
                             }
                             npf.Dispose();
@@ -560,13 +581,20 @@ namespace backup.client
                     else
                     {
                         MessageBox.Show("上传的用户数据信息不正确，无法执行导入", "导入结果提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return;
                     }
+                }
+                else
+                {
+                    MessageBox.Show("上传的用户数据信息不正确，无法执行导入", "导入结果提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return;
                 }
                 MessageBox.Show("用户与组信息导入完成", "导入结果提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             catch (Exception ex)
             {
                 log.Error("导入用户与组信息异常，" + ex.Message + Environment.NewLine + ex.StackTrace);
+                MessageBox.Show("导入用户与组信息异常，" + ex.Message, "导入结果提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
@@ -578,9 +606,9 @@ namespace backup.client
         private void dgvShareFolders_CellMouseEnter(object sender, DataGridViewCellEventArgs e)
         {
             // An index of -1 means a header cell, which has no value to show.
-            if (e.ColumnIndex != -1 && e.RowIndex != -1 && !dgvShareFolders.CurrentRow.IsNewRow)
+            if (e.ColumnIndex != -1 && e.RowIndex != -1 && !dgvShareFolders.Rows[e.RowIndex].IsNewRow)
             {
-                string cellValue = dgvShareFolders[e.ColumnIndex, e.RowIndex].Value.ToString();
+                string cellValue = Convert.ToString(dgvShareFolders[e.ColumnIndex, e.RowIndex].Value);
                 if (cellValue != "")
                 {
                     dgvShareFolders[e.ColumnIndex, e.RowIndex].ToolTipText = cellValue;

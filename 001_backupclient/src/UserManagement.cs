@@ -114,9 +114,15 @@ namespace backup.client
                         MessageBox.Show("两次输入的登录用户密码不一致", "用户信息校验", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         continue;
                     }
+                    if (userInfo == null && ConstConfig.appConfs.ContainsKey(ConstConfig.CONST_USER + form.UserName))
+                    {
+                        MessageBox.Show("登录用户名已存在", "用户信息校验", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        continue;
+                    }
                     break;
                 }
                 form.Close();
+                form.Dispose();
                 return;
             }
             if (userInfo == null)
@@ -150,6 +156,7 @@ namespace backup.client
                 }
             }
             form.Close();
+            form.Dispose();
         }
 
         protected override void Dispose(bool disposing)

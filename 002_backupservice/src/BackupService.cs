@@ -232,8 +232,12 @@ namespace backup.service
             //删除原先包含到监控器中的文件
             foreach (DirectoriesPair directories in saveConfig.backupDirs)
             {
-                if (watchersRefCount[directories.SourceDirectory] <= 1)
+                int refCount;
+                FileSystemWatcher watcher;
+                if (!watchersRefCount.TryGetValue(directories.SourceDirectory, out refCount) || refCount <= 1)
                 {
+                    if (watchers.TryGetValue(directories.SourceDirectory, out watcher))
+                        watcher.Dispose();
                     watchers.Remove(directories.SourceDirectory);
                     watchersRefCount.Remove(directories.SourceDirectory);
                 }
@@ -299,8 +303,12 @@ namespace backup.service
                 //删除原先包含到监控器中的文件
                 foreach (DirectoriesPair directories in saveConfig.backupDirs)
                 {
-                    if (watchersRefCount[directories.SourceDirectory] <= 1)
+                    int refCount;
+                    FileSystemWatcher watcher;
+                    if (!watchersRefCount.TryGetValue(directories.SourceDirectory, out refCount) || refCount <= 1)
                     {
+                        if (watchers.TryGetValue(directories.SourceDirectory, out watcher))
+                            watcher.Dispose();
                         watchers.Remove(directories.SourceDirectory);
                         watchersRefCount.Remove(directories.SourceDirectory);
                     }
@@ -348,6 +356,10 @@ namespace backup.service
             log.Info("配置文件被删除，停止备份");
             ConstConfig.allConfs.Clear();
             watchersRefCount.Clear();
+            foreach (FileSystemWatcher watcher in watchers.Values)
+            {
+                watcher.Dispose();
+            }
             watchers.Clear();
         }
 
@@ -405,8 +417,19 @@ namespace backup.service
                     if (!watchers.Keys.ToList().Contains(directories.SourceDirectory))
                     {
                         FileSystemWatcher watcher = new FileSystemWatcher();
-                        watcher.Path = directories.SourceDirectory;
+                        //目录不存在时不监控该目录，其余目录照常监控
+                        try
+                        {
+                            watcher.Path = directories.SourceDirectory;
+                        }
+                        catch (ArgumentException ex)
+                        {
+                            log.Error(ex, "为备份目录{0}添加监控器失败，{1}", directories.SourceDirectory, ex.Message);
+                            watcher.Dispose();
+                            continue;
+                        }
                         watcher.Changed += new FileSystemEventHandler(fileChanged);
+                        watcher.Created += new FileSystemEventHandler(fileChanged);
                         watcher.Deleted += new FileSystemEventHandler(fileChanged);
                         watcher.Renamed += new RenamedEventHandler(fileRenamed);
                         watcher.EnableRaisingEvents = true;
@@ -486,7 +509,8 @@ namespace backup.service
                     return;
                 }
                 log.Debug("定时任务检查是否需要执行备份");
-                foreach (Config conf in ConstConfig.allConfs)
+                //遍历配置的副本，管道线程可同时修改配置列表
+                foreach (Config conf in ConstConfig.allConfs.ToList())
                 {
                     double difTime = 0;
                     if (conf.NextFullBackupTimeEnum != null)
@@ -556,7 +580,7 @@ namespace backup.service
             log.Debug("写入文件变更记录到文件{0}中", logName);
             try
             {
-                ConstConfig.ChangeLogLock.TryEnterWriteLock(new TimeSpan(0, 0, 5));
+                ConstConfig.ChangeLogLock.EnterWriteLock();
                 sb.Append("[").Append(nowStr).Append("] [")
                   .Append(changeType).Append("] ")
                   .Append(fileName)
@@ -574,7 +598,7 @@ namespace backup.service
 
             try
             {
-                ConstConfig.ChangedFileLock.TryEnterWriteLock(new TimeSpan(0, 0, 5));
+                ConstConfig.ChangedFileLock.EnterWriteLock();
                 System.IO.File.AppendAllText(getFileWithChangedFiles(source.Path), sb.ToString().Substring(22), Encoding.UTF8);
             }
             catch (Exception ex)

@@ -65,9 +65,10 @@ namespace backup.client.backupexec
             {
                 foreach (var bd in item.backupDirs)
                 {
-                    // Each directory must already be counted, since the indexer throws for one
-                    // that was never added. The watcher is removed only when its last user goes.
-                    if (watchersRefCount[bd.SourceDirectory] <= 1)
+                    // A directory that could not be watched was never counted. The watcher is
+                    // removed only when its last user goes.
+                    int refCount;
+                    if (!watchersRefCount.TryGetValue(bd.SourceDirectory, out refCount) || refCount <= 1)
                     {
                         FileSystemWatcher w;
                         if (watchers.TryGetValue(bd.SourceDirectory, out w))
@@ -118,9 +119,18 @@ namespace backup.client.backupexec
                     if (!watchers.Keys.ToList<String>().Contains(bd.SourceDirectory))
                     {
                         FileSystemWatcher w = new FileSystemWatcher();
-                        // Setting Path throws for a missing directory. That ends the loop and
-                        // leaves later directories unwatched.
-                        w.Path = bd.SourceDirectory;
+                        // Setting Path throws for a missing directory: that directory is left
+                        // unwatched and later directories still get their watchers.
+                        try
+                        {
+                            w.Path = bd.SourceDirectory;
+                        }
+                        catch (ArgumentException ex)
+                        {
+                            log.Error(ex, "为备份目录{0}添加监控器失败，{1}", bd.SourceDirectory, ex.Message);
+                            w.Dispose();
+                            continue;
+                        }
                         w.Changed += new FileSystemEventHandler(fileChanged);
                         w.Created += new FileSystemEventHandler(fileChanged);
                         w.Deleted += new FileSystemEventHandler(fileChanged);
@@ -199,7 +209,7 @@ namespace backup.client.backupexec
             try
             {
                 //入口需要加锁
-                ConstConfig.ChangeLogLock.TryEnterWriteLock(new TimeSpan(0, 0, 5));
+                ConstConfig.ChangeLogLock.EnterWriteLock();
 
                 // The prefix "[yyyy-MM-dd HH:mm:ss] " is 1 + 19 + 2 = 22 characters, and the
                 // per-folder list below cuts there to drop it.
@@ -220,7 +230,7 @@ namespace backup.client.backupexec
             //变化的文件信息
             try
             {
-                ConstConfig.ChangedFileLock.TryEnterWriteLock(new TimeSpan(0, 0, 5));
+                ConstConfig.ChangedFileLock.EnterWriteLock();
                 // Each line here is "[change type] path" without the time, appended to the list
                 // file of the watcher's own source folder.
                 File.AppendAllText(getFileWithChangedFiles(source.Path), content.ToString().Substring(22), Encoding.UTF8);

@@ -162,7 +162,7 @@ namespace backup.util
             {
                 try
                 {
-                    ConstConfig.ChangedFileLock.TryEnterWriteLock(new TimeSpan(0, 0, 5));
+                    ConstConfig.ChangedFileLock.EnterWriteLock();
                     File.Move(srcName, targetName);
                     needRead = true;
                 }
