@@ -2,6 +2,7 @@ extern alias service;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Pipes;
 using System.Linq;
 using backup.client;
 using Xunit;
@@ -25,6 +26,15 @@ namespace tests
 
         public void Dispose()
         {
+            // The service's pipe thread waits on the shared PipeServer it finds when it starts: an
+            // empty message makes it take and renew its own before the next test's service
+            // replaces it.
+            object pipe = SConst.PipeServer;
+            using (NamedPipeClientStream client = new NamedPipeClientStream(".", SConst.ServerPipeName))
+            {
+                client.Connect(5000);
+            }
+            TestEnv.WaitFor(() => SConst.PipeServer != pipe);
             env.Dispose();
         }
 
