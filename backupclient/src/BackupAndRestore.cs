@@ -116,7 +116,7 @@ namespace backup.client
                 MessageBox.Show("请指定恢复数据的目标路径", "恢复操作提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            else if (!ClientUtil.remoteFolderConfirm(dirPair, 2, "目标路径", this))
+            else if (!ClientUtil.remoteFolderConfirm(dirPair, DirectoriesPair.DirType.SAVE, "目标路径", this))
             {
                 return;
             }

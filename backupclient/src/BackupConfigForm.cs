@@ -85,7 +85,7 @@ namespace backup.client
                     return;
                 }
                 if (!ClientUtil.confirmRemoteUser(pair.SourceDirectory) || !ClientUtil.confirmRemoteUser(pair.TargetDirectory)
-                    || !ClientUtil.remoteFolderConfirm(pair, 1, "源目录", this) || !ClientUtil.remoteFolderConfirm(pair, 2, "目标目录", this))
+                    || !ClientUtil.remoteFolderConfirm(pair, 1, "源目录", this) || !ClientUtil.remoteFolderConfirm(pair, DirectoriesPair.DirType.SAVE, "目标目录", this))
                 {
                     return;
                 }

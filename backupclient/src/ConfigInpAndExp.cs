@@ -82,7 +82,7 @@ namespace backup.client
             {
                 // Only the target side is filled, matching mode 2 in the confirm call below.
                 DirectoriesPair dirPair = new DirectoriesPair(null, exportFile);
-                if (ClientUtil.remoteFolderConfirm(dirPair, 2, this))
+                if (ClientUtil.remoteFolderConfirm(dirPair, DirectoriesPair.DirType.SAVE, this))
                 {
                     // Overwrites an existing export file without asking; the save dialog is the
                     // only prompt.
