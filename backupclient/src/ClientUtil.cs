@@ -142,14 +142,14 @@ namespace backup.client
             {
                 // Finds the separator after the server name, starting at index 2 to step past the
                 // two leading backslashes. For \\host\share this gives 6.
-                int num = path.IndexOf("\\", 2);
-                if (num < 0)
+                int separatorIndex = path.IndexOf("\\", 2);
+                if (separatorIndex < 0)
                 {
-                    num = path.IndexOf("/", 2);
+                    separatorIndex = path.IndexOf("/", 2);
                 }
                 // Rejects a bare server name. \\host (no separator) and \\host\ (separator is the
                 // last character) fail, while \\host\share passes.
-                if (num < 0 || num == path.Length - 1)
+                if (separatorIndex < 0 || separatorIndex == path.Length - 1)
                 {
                     MessageBox.Show("网络路径必须指定具体目录名或文件名", "备份配置校验提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
@@ -243,8 +243,7 @@ namespace backup.client
             {
                 log.Error(e, "{0}备份配置信息失败，{1}{2}{3}", operType, e.Message, Environment.NewLine, e.StackTrace);
                 err = operType + "备份配置信息失败，" + e.Message;
-                string operDesc = err;
-                writeOprLogs(operName, operType + "备份配置", operDesc);
+                writeOprLogs(operName, operType + "备份配置", err);
             }
             return false;
         }
@@ -293,8 +292,7 @@ namespace backup.client
             {
                 log.Error(e, operType + "备份配置信息失败，{0}{1}{2}", e.Message, Environment.NewLine, e.StackTrace);
                 err = operType + "备份配置信息失败，" + e.Message;
-                string operDesc = err;
-                writeOprLogs(operName, operType + "备份配置", operDesc);
+                writeOprLogs(operName, operType + "备份配置", err);
             }
             return false;
         }
@@ -359,7 +357,7 @@ namespace backup.client
         public static bool execFullBackup(List<Config> confs)
         {
             // The result stays true only if every plan succeeds. An empty list returns true.
-            bool flag = true;
+            bool allSucceeded = true;
             int i = 0;
             foreach (Config conf in confs)
             {
@@ -378,12 +376,12 @@ namespace backup.client
                 }
                 writeOprLogs(ClientConfig.currentUser, operType, operDesc);
                 // A failed plan does not stop the loop, so the remaining plans still run.
-                flag &= result;
+                allSucceeded &= result;
             }
 
             UpdateAction("02", "被选中的备份计划已全部执行结束");
 
-            return flag;
+            return allSucceeded;
         }
 
 
@@ -485,7 +483,7 @@ namespace backup.client
         /// <summary>
         /// cmdShow value for ShowWindowAsync that shows the window at its normal size and position.
         /// </summary>
-        public const int WS_SHOWNORMAL = 1;
+        public const int SW_SHOWNORMAL = 1;
 
         [DllImport("User32.dll")]
         public static extern bool ShowWindowAsync(IntPtr hWnd, int cmdShow);
@@ -499,7 +497,7 @@ namespace backup.client
         {
             // Restores the window first so that a minimised instance becomes visible when it is
             // brought to the front.
-            ShowWindowAsync(instance.MainWindowHandle, WS_SHOWNORMAL);
+            ShowWindowAsync(instance.MainWindowHandle, SW_SHOWNORMAL);
             SetForegroundWindow(instance.MainWindowHandle);
         }
 

@@ -51,10 +51,10 @@ namespace backup.client
                             ShareFolderInfo info = new ShareFolderInfo();
                             info.SFName = name;
 
-                            string[] info1 = (string[])shareFolderList.GetValue(name);
-                            if (info1 != null)
+                            string[] shareValues = (string[])shareFolderList.GetValue(name);
+                            if (shareValues != null)
                             {
-                                foreach (string str in info1)
+                                foreach (string str in shareValues)
                                 {
                                     if (str.StartsWith("Path="))
                                     {
@@ -100,7 +100,6 @@ namespace backup.client
             BackupUtil.writeFile(tmpPath, rsStr);
 
             //传输文件
-            FtpClient ftpClient = new FtpClient();
             string tAddress = tbTargetAddress.Text;
             string tPort = tbTargetPort.Text;
             if (string.IsNullOrWhiteSpace(tAddress))
@@ -183,10 +182,10 @@ namespace backup.client
                 string gname = inStr.Substring(1);
                 // Dictionary.Add throws if the same group name is seen twice.
                 glist.Add(gname, userlist);
-                string rsInfo1;
+                string memberInfo;
                 // The group name is quoted so names that contain spaces are passed as one
                 // argument.
-                rs = BackupUtil.execCmdCommand("net", "localgroup " + QuoteArgument(gname), out rsStr, out rsInfo1);
+                rs = BackupUtil.execCmdCommand("net", "localgroup " + QuoteArgument(gname), out rsStr, out memberInfo);
                 // If one group's members cannot be read, that group keeps an empty member list and
                 // the loop moves on to the next group.
                 if(!rs)
@@ -194,7 +193,7 @@ namespace backup.client
                     log.Error("读取组用户列表信息失败，继续读取下一个组用户列表信息");
                     return;
                 }
-                ReadOutput(rsInfo1, (line, objResult) =>
+                ReadOutput(memberInfo, (line, objResult) =>
                 {
                     // Only members that are also in the local user list are kept, so the import
                     // only references accounts that the users list also carries.
@@ -297,21 +296,21 @@ namespace backup.client
                         {
                             foreach (string name in shareFolderNames)
                             {
-                                string[] info1 = (string[])shareFolderList.GetValue(name);
+                                string[] shareValues = (string[])shareFolderList.GetValue(name);
                                 foreach (ShareFolderInfo infoObj in shareFolderInfoBindingSource.List)
                                 {
                                     // Only shares whose target path was edited in the grid are
                                     // rewritten. GetShareFoldersFromReg starts every target path
                                     // equal to the source, so untouched rows never reach the
                                     // registry.
-                                    if (!infoObj.SFPath.Equals(infoObj.SFTargetPath) && name.Equals(infoObj.SFName) && info1 != null)
+                                    if (!infoObj.SFPath.Equals(infoObj.SFTargetPath) && name.Equals(infoObj.SFName) && shareValues != null)
                                     {
                                         //only modify share folder which was configured by the transferservice
-                                        for (int i = 0; i < info1.Length; i++)
+                                        for (int i = 0; i < shareValues.Length; i++)
                                         {
-                                            if (info1[i].StartsWith("Path="))
+                                            if (shareValues[i].StartsWith("Path="))
                                             {
-                                                info1[i] = "Path=" + infoObj.SFTargetPath;
+                                                shareValues[i] = "Path=" + infoObj.SFTargetPath;
                                                 isChanged = true;
                                             }
                                         }
@@ -319,7 +318,7 @@ namespace backup.client
                                 }
                                 if (isChanged)
                                 {
-                                    shareFolderList.SetValue(name, info1, RegistryValueKind.MultiString);
+                                    shareFolderList.SetValue(name, shareValues, RegistryValueKind.MultiString);
                                     isChanged = false;
                                 }
                             }
@@ -345,7 +344,6 @@ namespace backup.client
                 }
 
                 //传输文件
-                FtpClient ftpClient = new FtpClient();
                 string tAddress = tbTargetAddress.Text;
                 string tPort = tbTargetPort.Text;
                 if (string.IsNullOrWhiteSpace(tAddress))
@@ -392,14 +390,14 @@ namespace backup.client
             System.Threading.Thread.Sleep(2000);
             List<ShareFolderInfo> list = GetShareFoldersFromReg();
             log.Debug(string.Format("共享目录总数：{0}", list.Count));
-            list.ForEach((info2) =>
+            list.ForEach((shareFolder) =>
             {
-                log.Debug("共享目录" + info2.SFPath);
+                log.Debug("共享目录" + shareFolder.SFPath);
                 // Shared folders must exist on disk, so any missing target directory is created
                 // before the server service is restarted.
-                if (!Directory.Exists(info2.SFPath))
+                if (!Directory.Exists(shareFolder.SFPath))
                 {
-                    Directory.CreateDirectory(info2.SFPath);
+                    Directory.CreateDirectory(shareFolder.SFPath);
                 }
             });
 
@@ -498,13 +496,13 @@ namespace backup.client
                 if (!string.IsNullOrWhiteSpace(rsList))
                 {
                     //反序列化得到用户与用户组信息
-                    string[] dataArrary = rsList.Split(Environment.NewLine.ToCharArray());
+                    string[] dataLines = rsList.Split(Environment.NewLine.ToCharArray());
                     // Fewer than two elements means the group line is absent, so the import is
                     // refused.
-                    if (dataArrary.Length >= 2)
+                    if (dataLines.Length >= 2)
                     {
 
-                        List<string> ulist = JsonConvert.DeserializeObject<List<string>>(dataArrary[0]);
+                        List<string> ulist = JsonConvert.DeserializeObject<List<string>>(dataLines[0]);
                         List<string> systemUsers = ReadUsers();
                         if (systemUsers == null)
                             return;
@@ -524,8 +522,8 @@ namespace backup.client
                                 foreach (string nuser in newUsers)
                                 {
                                     //添加新用户
-                                    string rsInfo1;
-                                    BackupUtil.execCmdCommand("net", "user " + QuoteArgument(nuser) + " " + QuoteArgument(password) + " /add", out rsInfo1);
+                                    string addInfo;
+                                    BackupUtil.execCmdCommand("net", "user " + QuoteArgument(nuser) + " " + QuoteArgument(password) + " /add", out addInfo);
                                 }
                             }
                             else
@@ -539,7 +537,7 @@ namespace backup.client
 
                         //添加用户组
                         Dictionary<string, List<string>> glist =
-                                            JsonConvert.DeserializeObject<Dictionary<string, List<string>>>(string.IsNullOrWhiteSpace(dataArrary[1]) && dataArrary.Length == 3 ? dataArrary[2] : dataArrary[1]);
+                                            JsonConvert.DeserializeObject<Dictionary<string, List<string>>>(string.IsNullOrWhiteSpace(dataLines[1]) && dataLines.Length == 3 ? dataLines[2] : dataLines[1]);
                         //先读取本机用户组信息，然后获取不同的组，执行添加
                         Dictionary<string, List<string>> systemGulist = ReadUsersGroup(systemUsers);
                         // Groups that already exist locally are skipped. Only missing ones are
@@ -549,8 +547,8 @@ namespace backup.client
                         foreach (string group in newGroups)
                         {
                             //添加新用户组
-                            string rsInfo1;
-                            BackupUtil.execCmdCommand("net", "localgroup " + QuoteArgument(group) + " /add", out rsInfo1);
+                            string addInfo;
+                            BackupUtil.execCmdCommand("net", "localgroup " + QuoteArgument(group) + " /add", out addInfo);
                         }
 
                         //添加各新用户组的用户
@@ -571,8 +569,8 @@ namespace backup.client
                                 //添加该组中的新用户
                                 foreach (string user in newUsers)
                                 {//将所有新用户添加到新组中
-                                    string rsInfo1;
-                                    BackupUtil.execCmdCommand("net", "localgroup " + QuoteArgument(groupName) + " " + QuoteArgument(user) + " /add", out rsInfo1);
+                                    string addInfo;
+                                    BackupUtil.execCmdCommand("net", "localgroup " + QuoteArgument(groupName) + " " + QuoteArgument(user) + " /add", out addInfo);
                                 }
                             }
                         }

@@ -55,8 +55,6 @@ namespace backup.client
         {
             if (dgvUsersList.SelectedRows.Count > 0)
             {
-                UserInfo userInfo = (UserInfo)userInfoBindingSource[dgvUsersList.SelectedRows[0].Index];
-                String name = userInfo.UserName;
                 if (!ClientConfig.currentUserIsAdmin)
                 {
                     bAddUser.Enabled = false;
@@ -127,29 +125,29 @@ namespace backup.client
             }
             if (userInfo == null)
             {
-                UserInfo userInfo2 = new UserInfo();
-                userInfo2.UserName = form.UserName;
-                userInfo2.Password = CryptUtil.MD5Encrypt(form.Password);
-                userInfo2.AdminUser = form.AdminUser;
-                userInfoBindingSource.Add(userInfo2);
-                ConstConfig.appConfs[ConstConfig.CONST_USER + userInfo2.UserName] = (userInfo2.AdminUser ? "1|" : "0|") + userInfo2.Password;
+                UserInfo newUser = new UserInfo();
+                newUser.UserName = form.UserName;
+                newUser.Password = CryptUtil.MD5Encrypt(form.Password);
+                newUser.AdminUser = form.AdminUser;
+                userInfoBindingSource.Add(newUser);
+                ConstConfig.appConfs[ConstConfig.CONST_USER + newUser.UserName] = (newUser.AdminUser ? "1|" : "0|") + newUser.Password;
                 BackupUtil.writeGlobalConf(ConstConfig.appConfs);
             }
             else
             {
-                bool flag = false;
-                string b = CryptUtil.MD5Encrypt(form.Password);
-                if (!userInfo.Password.Equals(b) && !b.Equals(CryptUtil.MD5Encrypt("********************")))
+                bool changed = false;
+                string passwordHash = CryptUtil.MD5Encrypt(form.Password);
+                if (!userInfo.Password.Equals(passwordHash) && !passwordHash.Equals(CryptUtil.MD5Encrypt("********************")))
                 {
-                    userInfo.Password = b;
-                    flag = true;
+                    userInfo.Password = passwordHash;
+                    changed = true;
                 }
                 if (userInfo.AdminUser != form.AdminUser)
                 {
                     userInfo.AdminUser = form.AdminUser;
-                    flag = true;
+                    changed = true;
                 }
-                if (flag)
+                if (changed)
                 {
                     ConstConfig.appConfs[ConstConfig.CONST_USER + userInfo.UserName] = (userInfo.AdminUser ? "1|" : "0|") + userInfo.Password;
                     BackupUtil.writeGlobalConf(ConstConfig.appConfs);

@@ -68,7 +68,7 @@ namespace backup.client.backupexec
             List<String> keepFiles = backup.util.BackupUtil.cleanBackupFile();
             // Nothing is logged when the list is empty. Each item is bracketed, so a and b give
             // "[a][b]".
-            if ((keepFiles.Count > 0))
+            if (keepFiles.Count > 0)
             {
                 System.Text.StringBuilder sb = new System.Text.StringBuilder();
                 keepFiles.ForEach(itm => {
