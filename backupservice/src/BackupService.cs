@@ -216,21 +216,21 @@ namespace backup.service
         /// <returns></returns>
         private void ModifyConfig(ConfigChangeInfo ccInfo) {
 
-            Config newCong = new Config(ccInfo);
-            Config saveConfig = ConstConfig.allConfs[ccInfo.Index];
-            ConstConfig.allConfs[ccInfo.Index] = newCong;
+            Config newConf = new Config(ccInfo);
+            Config oldConf = ConstConfig.allConfs[ccInfo.Index];
+            ConstConfig.allConfs[ccInfo.Index] = newConf;
             //如果之前设置的备份时间没有修改，则沿用之前的已经计算出的下次备份时间
-            if (newCong.FullBackupOpened)
+            if (newConf.FullBackupOpened)
             {
-                newCong.NextFullBackupTimeEnum = saveConfig.NextFullBackupTimeEnum;
+                newConf.NextFullBackupTimeEnum = oldConf.NextFullBackupTimeEnum;
             }
-            if (newCong.IncBackupOpened)
+            if (newConf.IncBackupOpened)
             {
-                newCong.NextIncBackupTimeEnum = saveConfig.NextIncBackupTimeEnum;
+                newConf.NextIncBackupTimeEnum = oldConf.NextIncBackupTimeEnum;
             }
 
             //删除原先包含到监控器中的文件
-            foreach (DirectoriesPair directories in saveConfig.backupDirs)
+            foreach (DirectoriesPair directories in oldConf.backupDirs)
             {
                 int refCount;
                 FileSystemWatcher watcher;
@@ -247,7 +247,7 @@ namespace backup.service
                 }
             }
             //添加变化的文件到监控器中
-            WatcherChanges(new List<Config>(new Config[] { newCong }));
+            WatcherChanges(new List<Config>(new Config[] { newConf }));
 
             //重新计算下次备份日期
             bool fullTimeReCompute = false;
@@ -255,36 +255,36 @@ namespace backup.service
             DateTime now = DateTime.Now;
 
 
-            if ((newCong.FullBackupOpened ^ saveConfig.FullBackupOpened) && newCong.FullBackupOpened)
+            if ((newConf.FullBackupOpened ^ oldConf.FullBackupOpened) && newConf.FullBackupOpened)
             {
-                BackupUtil.computeNextFullBackupTime(newCong, now);
+                BackupUtil.computeNextFullBackupTime(newConf, now);
                 fullTimeReCompute = true;
             }
-            if ((newCong.IncBackupOpened ^ saveConfig.IncBackupOpened) && newCong.IncBackupOpened)
+            if ((newConf.IncBackupOpened ^ oldConf.IncBackupOpened) && newConf.IncBackupOpened)
             {
-                BackupUtil.computeNextIncBackupTime(newCong, now);
+                BackupUtil.computeNextIncBackupTime(newConf, now);
                 incTimeReCompute = true;
             }
 
-            if (newCong.FullBackupOpened && !fullTimeReCompute && FullBackupSettingChanged(newCong, saveConfig))
+            if (newConf.FullBackupOpened && !fullTimeReCompute && FullBackupSettingChanged(newConf, oldConf))
             {
-                BackupUtil.computeNextFullBackupTime(newCong, now);
+                BackupUtil.computeNextFullBackupTime(newConf, now);
                 fullTimeReCompute = true;
             }
-            if (newCong.IncBackupOpened && !incTimeReCompute && IncBackupSettingChanged(newCong, saveConfig))
+            if (newConf.IncBackupOpened && !incTimeReCompute && IncBackupSettingChanged(newConf, oldConf))
             {
-                BackupUtil.computeNextIncBackupTime(newCong, now);
+                BackupUtil.computeNextIncBackupTime(newConf, now);
                 incTimeReCompute = true;
             }
-            if (!newCong.StartTime.Equals(saveConfig.StartTime))
+            if (!newConf.StartTime.Equals(oldConf.StartTime))
             {
                 if (!fullTimeReCompute)
                 {
-                    BackupUtil.computeNextFullBackupTime(newCong, now);
+                    BackupUtil.computeNextFullBackupTime(newConf, now);
                 }
                 if (!incTimeReCompute)
                 {
-                    BackupUtil.computeNextIncBackupTime(newCong, now);
+                    BackupUtil.computeNextIncBackupTime(newConf, now);
                 }
             }
         }
@@ -298,10 +298,10 @@ namespace backup.service
             List<Config> needDelConfs = new List<Config>();
             foreach(int index in ccInfo.Indexes)
             {
-                Config saveConfig= ConstConfig.allConfs[index];
-                needDelConfs.Add(saveConfig);
+                Config delConf = ConstConfig.allConfs[index];
+                needDelConfs.Add(delConf);
                 //删除原先包含到监控器中的文件
-                foreach (DirectoriesPair directories in saveConfig.backupDirs)
+                foreach (DirectoriesPair directories in delConf.backupDirs)
                 {
                     int refCount;
                     FileSystemWatcher watcher;
@@ -484,8 +484,8 @@ namespace backup.service
                 //清除过时的备份
                 DateTime now = DateTime.Now;
                 long nowLong = System.Convert.ToInt64(now.ToString("yyyyMMddHHmmss"));
-                long midingTime = System.Convert.ToInt64(now.ToString("yyyyMMdd") + "000000");
-                if (nowLong >= midingTime && nowLong < midingTime + 5)
+                long midnight = System.Convert.ToInt64(now.ToString("yyyyMMdd") + "000000");
+                if (nowLong >= midnight && nowLong < midnight + 5)
                 {
                     ThreadPool.QueueUserWorkItem(obj =>
                     {

@@ -9,5 +9,5 @@ namespace backup.service
     class ServerConfig
     {
         public static String SERVICE_USER_NAME = "SYSTEM";
-    };
+    }
 }

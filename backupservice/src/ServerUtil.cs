@@ -83,8 +83,6 @@ namespace backup.service
                 oprDesc = "成功清理备份数据：" + sb.ToString();
                 writeOprLogs(ServerConfig.SERVICE_USER_NAME, oprType, oprDesc);
             }
-
-            return;
         }
 
         /// <summary>
@@ -99,14 +97,14 @@ namespace backup.service
             BackupUtil.writeOprLogs(oprName, oprType, oprDesc);
 
             //显示在界面
-            OperationLog log = new OperationLog();
-            log.OprTime = DateTime.Now;//操作日期
-            log.OprName = oprName;//操作名称
-            log.OprType = oprType;//操作类型
-            log.OprDesc = oprDesc;//操作描述
+            OperationLog operLog = new OperationLog();
+            operLog.OprTime = DateTime.Now;//操作日期
+            operLog.OprName = oprName;//操作名称
+            operLog.OprType = oprType;//操作类型
+            operLog.OprDesc = oprDesc;//操作描述
             // The type code goes straight before the JSON with no separator, so it must keep its
             // fixed two-character length for the client to split it off.
-            UpdateAction("01", Newtonsoft.Json.JsonConvert.SerializeObject(log));//操作类型，数据，在客户端截取
+            UpdateAction("01", Newtonsoft.Json.JsonConvert.SerializeObject(operLog));//操作类型，数据，在客户端截取
         }
 
         /// <summary>
@@ -131,11 +129,11 @@ namespace backup.service
                         // never reaches the client.
                         client.Connect(1000);
                         //客户端界面推送数据
-                        using (var reader = new System.IO.StreamWriter(client))
+                        using (var writer = new System.IO.StreamWriter(client))
                         {
                             // Disposing the writer flushes the text and closes the pipe, which
                             // ends the message.
-                            reader.Write(rsType + rsDsc);
+                            writer.Write(rsType + rsDsc);
                         }
                     }
                     catch (Exception err)
