@@ -78,8 +78,8 @@ namespace backup.client {
 
             // Example: a form recorded at 457 wide and now 914 wide gives wScale 2, so a control
             // at Left 88 moves to 176.
-            wScale = (float)mForm.Width / (float)oldCtrl[0].Width;
-            hScale = (float)mForm.Height / (float)oldCtrl[0].Height;
+            wScale = (float)mForm.Width / oldCtrl[0].Width;
+            hScale = (float)mForm.Height / oldCtrl[0].Height;
             // Reset to 1 before every pass so the walk starts again at the first child's slot.
             ctrlNo = 1;//这句代码不可以少，而且必须放在这个位置，否则，它就不会等窗口的所有控件都扫描完了，才开始执行
             AutoScaleControl(mForm, wScale, hScale);
